@@ -64,6 +64,7 @@ public class AudioControl : MonoBehaviour
     {
         if (audioBgm.clip != menu)
         {
+            currentPlayGameBgmId = -1;
             audioBgm.Stop();
             audioBgm.clip = menu;
             audioBgm.Play();

@@ -579,7 +579,7 @@ private static IntPtr mallocIntptrBySize(int length)
         ClientSendDataDo(CMD_C_USER_START_GAME, null);
     }
 
-    public static Boolean ClientSendDataDo(UInt16 wSubCmdID,Object obj)
+    public static Boolean ClientSendDataDo(UInt16 wSubCmdID,System.Object obj)
     {
         if (obj != null)
         {

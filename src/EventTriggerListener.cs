@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// UI事件监听：点击、进入、离开
+/// </summary>
+public class EventTriggerListener : EventTrigger
+{
+	public delegate void VoidDelegate(GameObject go);
+	public VoidDelegate onClick;
+	public VoidDelegate onEnter;
+	public VoidDelegate onExit;
+
+	/// <summary>
+	/// 取物体上的监听，没有就加一个
+	/// </summary>
+	public static EventTriggerListener Get(GameObject go)
+	{
+		EventTriggerListener listener = go.GetComponent<EventTriggerListener>();
+		if (listener == null)
+		{
+			listener = go.AddComponent<EventTriggerListener>();
+		}
+		return listener;
+	}
+
+	public override void OnPointerClick(PointerEventData eventData)
+	{
+		if (onClick != null)
+		{
+			onClick(gameObject);
+		}
+	}
+
+	public override void OnPointerEnter(PointerEventData eventData)
+	{
+		if (onEnter != null)
+		{
+			onEnter(gameObject);
+		}
+	}
+
+	public override void OnPointerExit(PointerEventData eventData)
+	{
+		if (onExit != null)
+		{
+			onExit(gameObject);
+		}
+	}
+}
