@@ -127,11 +127,11 @@ public static class Scenes
         foreach (string n in new[] { "ropeSuc2_2", "ropeSuc3", "ropeBrokenTip", "ropeBrokenCow", "ropeBrokenHand", "flyShadow" }) Go(n, null, 0, 0, Spr);
 
         Go("cowShowPos", null, 8, -1.5f);
-        Go("cow6pos1", null, 0, -1.5f);
+        Go("cow6pos1", null, 1, -1.5f);
         GameObject cow = null; // the last one, cow 6 (its name is also a herd list head's)
         foreach (string n in new[] { "runCows0", "runCows1", "runCows2", "runCows3", "cow6" })
         {
-            cow = Go(n, null, n == "cow6" ? 0 : 8, -1.5f, typeof(Animator), typeof(SpriteRenderer), typeof(CowImpact));
+            cow = Go(n, null, n == "cow6" ? 1 : 8, -1.5f, typeof(Animator), typeof(SpriteRenderer), typeof(CowImpact));
             Go("runHeadPos", cow, -1, 0.5f);
             Go("struggleNeckPos", cow, -0.9f, 0.4f);
             Go("flyNeckPos", cow, -0.5f, 0.8f);
