@@ -1,11 +1,8 @@
 /* Stand-in for the platform's native client kernel ClientKernel3D: it keeps the callbacks the game
  * registers, logs what the client sends (one line each, to stdout or to the file named by
  * KERNEL_OUT), and reads the nickname out of a user record. It talks to no server. */
-#include <stdio.h>
-#include <stdlib.h>
 #include <string.h>
-
-#define EXPORT __attribute__((visibility("default")))
+#include "emit.h"
 
 /* Byte offset of szNickName in CMD.TagUserData (Sequential, Pack = 4), as Marshal.OffsetOf gives. */
 #define NICKNAME_OFFSET 64
@@ -22,22 +19,6 @@ static CloseGameFrameFn on_close;
 static SceneFn on_scene;
 static MessageFn on_message;
 static UserEventFn on_user_enter, on_user_leave, on_user_status, on_user_score;
-
-/* Writes one line: appended to the file named by KERNEL_OUT if set, else to stdout. */
-static void emit(const char *line)
-{
-    const char *path = getenv("KERNEL_OUT");
-    if (path && *path) {
-        FILE *f = fopen(path, "a");
-        if (f) {
-            fprintf(f, "%s\n", line);
-            fclose(f);
-        }
-    } else {
-        printf("%s\n", line);
-        fflush(stdout);
-    }
-}
 
 EXPORT void GameKernInit(void *winID) { (void)winID; }
 

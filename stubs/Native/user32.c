@@ -1,25 +1,6 @@
 /* Stand-in for Windows' user32.dll: one fake window handle for every lookup, and FlashWindow and
  * ShowWindow log one line each (to stdout, or appended to the file named by KERNEL_OUT). */
-#include <stdio.h>
-#include <stdlib.h>
-
-#define EXPORT __attribute__((visibility("default")))
-
-/* Writes one line: appended to the file named by KERNEL_OUT if set, else to stdout. */
-static void emit(const char *line)
-{
-    const char *path = getenv("KERNEL_OUT");
-    if (path && *path) {
-        FILE *f = fopen(path, "a");
-        if (f) {
-            fprintf(f, "%s\n", line);
-            fclose(f);
-        }
-    } else {
-        printf("%s\n", line);
-        fflush(stdout);
-    }
-}
+#include "emit.h"
 
 EXPORT void *FindWindow(const char *cls, const char *name)
 {
