@@ -69,7 +69,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
@@ -193,9 +192,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
     }
 
     public class RectTransform : Transform

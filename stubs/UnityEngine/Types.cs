@@ -27,7 +27,6 @@ namespace UnityEngine
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) : this(x, y, 0) { }
 
-        public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -60,8 +59,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        None = 0, Return = 13, Escape = 27, Space = 32
     }
 
     public static class Mathf
@@ -95,7 +93,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Engine.time; } }
         public static float deltaTime { get; internal set; }
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     public static class Application
@@ -116,7 +113,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 728;
-        public static bool fullScreen { get; private set; }
         /// <summary>The display's modes, lowest first; settable in the stand-in.</summary>
         public static Resolution[] resolutions = { new Resolution { width = 1920, height = 1080 } };
 
@@ -124,7 +120,6 @@ namespace UnityEngine
         {
             width = w;
             height = h;
-            fullScreen = full;
         }
     }
 
