@@ -94,10 +94,6 @@ public class CowControl : MonoBehaviour
 	/// 每头牛是否正在跑道上
 	/// </summary>
 	bool[] cowOnRun = new bool[4];
-	/// <summary>
-	/// 飞影子的编号，隐藏时只隐藏自己那次
-	/// </summary>
-	int flyShadowId = 0;
 
 	public static CowControl GetInstance()
 	{
@@ -393,17 +389,13 @@ public class CowControl : MonoBehaviour
 		{
 			flyShadow.GetComponent<SpriteRenderer>().sprite = cowShadowDty["shadow_" + cowType];
 		}
-		flyShadowId++;
-		StartCoroutine(DelayHideFlyShadow(time, flyShadowId));
+		StartCoroutine(DelayHideFlyShadow(time));
 	}
 
-	IEnumerator DelayHideFlyShadow(float time, int id)
+	IEnumerator DelayHideFlyShadow(float time)
 	{
 		yield return new WaitForSeconds(time);
-		if (id == flyShadowId)
-		{
-			HideFlyShadow();
-		}
+		HideFlyShadow();
 	}
 
 	/// <summary>
