@@ -238,9 +238,9 @@ namespace UnityEngine
         internal static double time;
         internal static int frameCount;
         static readonly List<Routine> routines = new List<Routine>();
-        static readonly List<KeyValuePair<MonoBehaviour, KeyValuePair<string, double>>> invokes = new List<KeyValuePair<MonoBehaviour, KeyValuePair<string, double>>>();
+        static readonly List<(MonoBehaviour owner, string method, double at)> invokes = new List<(MonoBehaviour owner, string method, double at)>();
         static readonly List<Object> doomed = new List<Object>();
-        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static string pendingScene;
         static AsyncOperation pendingLoad;
 
@@ -281,9 +281,9 @@ namespace UnityEngine
             }
             foreach (var inv in invokes.ToArray())
             {
-                if (inv.Value.Value > time + 1e-6) continue;
+                if (inv.at > time + 1e-6) continue;
                 invokes.Remove(inv);
-                if (inv.Key) Send(inv.Key, inv.Value.Key);
+                if (inv.owner) Send(inv.owner, inv.method);
             }
             RunRoutines(false);
             RunRoutines(true);
@@ -363,7 +363,7 @@ namespace UnityEngine
 
         static void Send(Component c, string message)
         {
-            KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(c.GetType(), message);
+            (Type, string) key = (c.GetType(), message);
             if (!methods.TryGetValue(key, out MethodInfo method))
             {
                 for (Type t = c.GetType(); t != null && method == null; t = t.BaseType)
@@ -421,7 +421,7 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new KeyValuePair<MonoBehaviour, KeyValuePair<string, double>>(owner, new KeyValuePair<string, double>(method, time + delay)));
+            invokes.Add((owner, method, time + delay));
         }
 
         static void Advance(Routine r)
