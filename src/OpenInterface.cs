@@ -179,7 +179,7 @@ public class OpenInterface : MonoBehaviour {
     public static extern Boolean IsAllowUserLookon();
 
     //设置允许用户旁观
-    [DllImport("ClientKernel3D", EntryPoint = "IsAllowUserLookon", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("ClientKernel3D", EntryPoint = "AllowUserLookon", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
     public static extern Boolean AllowUserLookon(UInt32 dwUserID, Boolean bAllowLookon);
 
     //视图位置

@@ -164,9 +164,8 @@ public class ResLoadControl : MonoBehaviour
         yield return acr;
         if (acr.isDone)
         {
-            // A sprite is made only when the bundle holds an asset named cow_0. The asset actually
-            // loaded is the one named fileName.
-            if (acr.assetBundle.Contains("cow_0"))
+            // A sprite is made only when the bundle holds an asset named fileName.
+            if (acr.assetBundle.Contains(fileName))
             {
                 Texture2D texure = acr.assetBundle.LoadAsset(fileName, typeof(Texture)) as Texture2D;//存贮的格式是Texture2D格式
                 Sprite sprite = Sprite.Create(texure, new Rect(0, 0, texure.width, texure.height), new Vector2(.5f, .5f));
@@ -355,9 +354,10 @@ public class ResLoadControl : MonoBehaviour
                 WWW w = new WWW("file://" + path + filename);
                 // Files are fetched one at a time, each waiting for the previous one to finish.
                 yield return w;
-                if (w.isDone && w.texture != null)
+                // Each read of w.texture makes a new texture, so it is read once.
+                Texture2D texure = w.isDone ? w.texture : null;//存贮的格式是Texture2D格式
+                if (texure != null)
                 {
-                    Texture2D texure = w.texture as Texture2D;//存贮的格式是Texture2D格式
                     Sprite sp = Sprite.Create(texure, new Rect(new Vector2(0, 0), new Vector2(texure.width, texure.height)), new Vector2(.5f, .5f));
                     // Sprites are keyed by file name without extension. Only the first file with a
                     // given name is kept.
@@ -366,6 +366,7 @@ public class ResLoadControl : MonoBehaviour
                         dictionary.Add(filename2, sp);
                     }
                 }
+                w.Dispose();
             }
         }
         System.GC.Collect();

@@ -284,11 +284,12 @@ public class RopeControl : MonoBehaviour {
 
 	int cowinId = -1;
 	/// <summary>
-	/// Cow 6 is taken from CowControl directly and ignores flag. Other cows are looked up by flag,
+	/// Cow 6 is taken from CowControl directly. Other cows are looked up by flag,
 	/// and an unknown id or -1 leaves the previous cow, cowType and cowAni in place.
 	/// </summary>
 	public void SetCow(int flag)
 	{
+		cowinId = flag;
 		if (currentCowId == 6)
 		{
 			cow = CowControl.GetInstance().cow6;
@@ -299,8 +300,7 @@ public class RopeControl : MonoBehaviour {
 			return;
 		}
 
-		cowinId = flag;
-		// cowinId is stored even when the lookup fails, so later calls that use it can get an id
+		// cowinId was stored above even if the lookup fails, so later calls that use it can get an id
 		// with no matching cow.
 		if (flag != -1 && CowControl.GetInstance().runCowsDty.ContainsKey(flag))
 		{

@@ -566,10 +566,9 @@ public class UIEvent : MonoBehaviour
 
         string toPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 
-        // hh is a 12-hour clock with no AM/PM. Two shots taken in the same second, or twelve hours
-        // apart at the same clock time, get the same file name. WriteAllBytes overwrites the
-        // existing file.
-        string name = DateTime.Now.ToString("yyyy-MM-dd hh_mm_ss");
+        // HH is a 24-hour clock. Two shots taken in the same second get the same file name, and
+        // WriteAllBytes overwrites the existing file.
+        string name = DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss");
         name = proName + name;
         toPath = toPath + "/" + name + ".png";
 
@@ -584,9 +583,9 @@ public class UIEvent : MonoBehaviour
     {
         tipMsg.transform.FindChild("Text").GetComponent<Text>().text = msg;
         tipMsg.SetActive(true);
-        // Each call starts its own timer. An earlier timer can hide a newer message before that
-        // message's 3 seconds are up.
-        StartCoroutine(Hide());
+        // A new message stops the earlier timer, so each message stays its full 3 seconds.
+        StopCoroutine("Hide");
+        StartCoroutine("Hide");
     }
 
     public IEnumerator Hide()

@@ -181,5 +181,8 @@ namespace UnityEngine
             if (b.Length < 24 || b[1] != 'P' || b[2] != 'N' || b[3] != 'G') return;
             texture = new Texture2D(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]);
         }
+
+        /// <summary>Lets go of the request's texture; one already taken from it stays.</summary>
+        public void Dispose() { texture = null; }
     }
 }

@@ -153,7 +153,16 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+
+        public Coroutine StartCoroutine(string methodName)
+        {
+            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
+        }
+
+        /// <summary>Stops every coroutine of this behaviour that was started by the name methodName.</summary>
+        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }
@@ -226,6 +235,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public IEnumerator body;
+            public string name;
             public int frame;
             public double until;
             public bool endOfFrame;
@@ -411,12 +421,22 @@ namespace UnityEngine
             objects.Remove(go);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator body)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator body, string name)
         {
-            Routine r = new Routine { owner = owner, body = body };
+            Routine r = new Routine { owner = owner, body = body, name = name };
             routines.Add(r);
             Advance(r);
             return new Coroutine();
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner, string name)
+        {
+            foreach (Routine r in routines.ToArray())
+            {
+                if (r.owner != owner || r.name != name) continue;
+                r.done = true;
+                routines.Remove(r);
+            }
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float delay)
