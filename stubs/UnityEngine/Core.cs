@@ -157,8 +157,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
+            return Engine.StartCoroutine(this, (IEnumerator)Engine.Method(GetType(), methodName).Invoke(this, null), methodName);
         }
 
         /// <summary>Stops every coroutine of this behaviour that was started by the name methodName.</summary>
@@ -371,17 +370,23 @@ namespace UnityEngine
             Send(c, "Awake");
         }
 
+        /// <summary>The parameterless instance method name of type or its bases, or null.</summary>
+        internal static MethodInfo Method(Type type, string name)
+        {
+            if (!methods.TryGetValue((type, name), out MethodInfo method))
+            {
+                for (Type t = type; t != null && method == null; t = t.BaseType)
+                {
+                    method = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                }
+                methods[(type, name)] = method;
+            }
+            return method;
+        }
+
         static void Send(Component c, string message)
         {
-            (Type, string) key = (c.GetType(), message);
-            if (!methods.TryGetValue(key, out MethodInfo method))
-            {
-                for (Type t = c.GetType(); t != null && method == null; t = t.BaseType)
-                {
-                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                }
-                methods[key] = method;
-            }
+            MethodInfo method = Method(c.GetType(), message);
             if (method == null) return;
             try
             {
