@@ -56,30 +56,16 @@ public class TimerItem : MonoBehaviour
 		{
 			passTime -= delayTime;
 			count++;
-			if (totalNum < 0)
+			if (callback != null)
 			{
-				if (callback != null)
-				{
-					callback(count);
-				}
+				callback(totalNum < 0 ? count : totalNum - count);
 			}
-			else
+			if (isRunning && totalNum >= 0 && count >= totalNum)
 			{
-				if (callback != null)
+				isRunning = false;
+				if (endCallback != null)
 				{
-					callback(totalNum - count);
-				}
-				if (!isRunning)
-				{
-					return;
-				}
-				if (count >= totalNum)
-				{
-					isRunning = false;
-					if (endCallback != null)
-					{
-						endCallback();
-					}
+					endCallback();
 				}
 			}
 		}
