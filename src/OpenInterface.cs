@@ -284,7 +284,7 @@ public class OpenInterface : MonoBehaviour {
                 // The buffer is freed right after InitClientKernel returns, so the kernel gets the
                 // string only for the length of that call.
                 IntPtr kv = mallocIntptrByStr(PlayerPrefs.GetString("KeyValue").Trim());
-                Boolean g = InitClientKernel(kv);
+                InitClientKernel(kv);
                 Marshal.FreeHGlobal(kv);
             }
             else
@@ -294,7 +294,7 @@ public class OpenInterface : MonoBehaviour {
                 // command-line argument. With fewer arguments the lookup throws, init is skipped,
                 // and only the log and the start report follow.
                 IntPtr kv = mallocIntptrByStr(strlist[2].Trim());
-                Boolean g = InitClientKernel(kv);                
+                InitClientKernel(kv);
                 Marshal.FreeHGlobal(kv);
             }
 

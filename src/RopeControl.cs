@@ -530,14 +530,14 @@ public class RopeControl : MonoBehaviour {
 		if (move == 1)
 		{
 			horseAni.SetTrigger("move2");
-			horseAni.speed = (float)(1f/ropeReadyCirTime);
+			horseAni.speed = 1f/ropeReadyCirTime;
 			RopeReadyMove(true);
 		}
 
 		if (move == 2)
 		{
 			horseAni.SetTrigger("move1");
-			horseAni.speed = (float)(1f/ropeReadyCirTime);
+			horseAni.speed = 1f/ropeReadyCirTime;
 			RopeReadyMove(false);
 		}
 		else if (move == 0)
@@ -572,11 +572,11 @@ public class RopeControl : MonoBehaviour {
 		}
 
 
-		Tweener tweenerl = ropeReady.transform.DOMove(p1, (float)(ropeReadyCirTime/4));
+		Tweener tweenerl = ropeReady.transform.DOMove(p1, ropeReadyCirTime/4);
 		tweenerl.SetEase(Ease.Linear);
-		Tweener tweenerr = ropeReady.transform.DOMove(p2, (float)(ropeReadyCirTime/2));
+		Tweener tweenerr = ropeReady.transform.DOMove(p2, ropeReadyCirTime/2);
 		tweenerr.SetEase(Ease.Linear);
-		Tweener tweenerm = ropeReady.transform.DOMove(p3, (float)(ropeReadyCirTime/4));
+		Tweener tweenerm = ropeReady.transform.DOMove(p3, ropeReadyCirTime/4);
 		tweenerm.SetEase(Ease.Linear);
 
 		ropeReadySequence = DOTween.Sequence();

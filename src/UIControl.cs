@@ -463,7 +463,7 @@ public class UIControl : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         instrImg1.SetActive(true);
         instrImg1.GetComponent<RectTransform>().localPosition = new Vector3(0, instrImg1YS, 0);
-        Tweener t1 = instrImg1.GetComponent<RectTransform>().DOLocalMoveY(instrImg1YT, 0.5f).SetEase(Ease.OutBack);
+        instrImg1.GetComponent<RectTransform>().DOLocalMoveY(instrImg1YT, 0.5f).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.5f);
         // Clearing the time unlocks tapping as soon as the slide has landed.
         lastShowITime = -1;
@@ -476,7 +476,7 @@ public class UIControl : MonoBehaviour
     IEnumerator DelayHideInstruction1()
     {
         // The move target is negative, so the image leaves downward.
-        Tweener t1 = instrImg1.GetComponent<RectTransform>().DOLocalMoveY(-instrImg1YS - 100, 0.5f).SetEase(Ease.Linear);
+        instrImg1.GetComponent<RectTransform>().DOLocalMoveY(-instrImg1YS - 100, 0.5f).SetEase(Ease.Linear);
         yield return new WaitForSeconds(0.5f);
         instrImg1.SetActive(false);
     }
@@ -492,7 +492,7 @@ public class UIControl : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         instrImg2.SetActive(true);
         instrImg2.GetComponent<RectTransform>().localPosition = new Vector3(0, instrImg2YS, 0);
-        Tweener t1 = instrImg2.GetComponent<RectTransform>().DOLocalMoveY(instrImg2YT, 0.5f).SetEase(Ease.OutBack);
+        instrImg2.GetComponent<RectTransform>().DOLocalMoveY(instrImg2YT, 0.5f).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.5f);
         lastShowITime = -1;
     }
@@ -503,7 +503,7 @@ public class UIControl : MonoBehaviour
     }
     IEnumerator DelayHideInstruction2()
     {
-        Tweener t1 = instrImg2.GetComponent<RectTransform>().DOLocalMoveY(-instrImg2YS - 100, 0.5f).SetEase(Ease.Linear);
+        instrImg2.GetComponent<RectTransform>().DOLocalMoveY(-instrImg2YS - 100, 0.5f).SetEase(Ease.Linear);
         yield return new WaitForSeconds(0.5f);
         instrImg2.SetActive(false);
     }
@@ -518,7 +518,7 @@ public class UIControl : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         instrImg3.SetActive(true);
         instrImg3.GetComponent<RectTransform>().localPosition = new Vector3(0, instrImg3YS, 0);
-        Tweener t1 = instrImg3.GetComponent<RectTransform>().DOLocalMoveY(instrImg3YT, 0.5f).SetEase(Ease.OutBack);
+        instrImg3.GetComponent<RectTransform>().DOLocalMoveY(instrImg3YT, 0.5f).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.4f);
         // The extra overlay appears 0.4 s in, near the end of the slide. Hiding removes it first
         // so it never floats without its image.
@@ -534,7 +534,7 @@ public class UIControl : MonoBehaviour
     IEnumerator DelayHideInstruction3()
     {
         instrImg3pa.SetActive(false);
-        Tweener t1 = instrImg3.GetComponent<RectTransform>().DOLocalMoveY(-instrImg3YS - 100, 0.5f).SetEase(Ease.Linear);
+        instrImg3.GetComponent<RectTransform>().DOLocalMoveY(-instrImg3YS - 100, 0.5f).SetEase(Ease.Linear);
         yield return new WaitForSeconds(0.5f);
         instrImg3.SetActive(false);
     }
@@ -548,7 +548,7 @@ public class UIControl : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         instrImg4.SetActive(true);
         instrImg4.GetComponent<RectTransform>().localPosition = new Vector3(0, instrImg4YS, 0);
-        Tweener t1 = instrImg4.GetComponent<RectTransform>().DOLocalMoveY(instrImg4YT, 0.5f).SetEase(Ease.OutBack);
+        instrImg4.GetComponent<RectTransform>().DOLocalMoveY(instrImg4YT, 0.5f).SetEase(Ease.OutBack);
         yield return new WaitForSeconds(0.4f);
         instrImg4pa.SetActive(true);
         yield return new WaitForSeconds(0.1f);
@@ -562,7 +562,7 @@ public class UIControl : MonoBehaviour
     IEnumerator DelayHideInstruction4()
     {
         instrImg4pa.SetActive(false);
-        Tweener t1 = instrImg4.GetComponent<RectTransform>().DOLocalMoveY(-instrImg4YS - 100, 0.5f).SetEase(Ease.Linear);
+        instrImg4.GetComponent<RectTransform>().DOLocalMoveY(-instrImg4YS - 100, 0.5f).SetEase(Ease.Linear);
         yield return new WaitForSeconds(0.5f);
         instrImg4.SetActive(false);
         // The last step also switches off the whole tutorial container.
