@@ -43,7 +43,7 @@ public class RopeControl : MonoBehaviour {
 	/// <summary>
 	/// 地面速度
 	/// </summary>
-	float gronudMoveSpeed;
+	float groundMoveSpeed;
 
 	/// <summary>
 	/// 当前套中的牛的类型
@@ -148,13 +148,13 @@ public class RopeControl : MonoBehaviour {
 	readonly float ropeOutRopePosY = -2.265f;
 
 	/// <summary>
-	/// 说明套绳失败
+	/// 绳子套中了牛
 	/// </summary>
-	bool ropeResult1 = false;
+	bool ropeHit = false;
 	/// <summary>
-	/// 说明牛挣扎成功
+	/// 绳子没被牛挣断，牛被套住
 	/// </summary>
-	bool ropeResult2 = false;
+	bool ropeHold = false;
 
 	/// <summary>
 	/// 套绳成功后绳子
@@ -453,24 +453,24 @@ public class RopeControl : MonoBehaviour {
 		{
 			if (result.cowid != -1 && result.suc == true)
 			{
-				ropeResult1 = true;
+				ropeHit = true;
 			}
 			else
 			{
 				result.cowid = -1;
-				ropeResult1 = false;
+				ropeHit = false;
 			}
 		}
 		else
 		{
-			ropeResult2 = result.suc;
+			ropeHold = result.suc;
 			if (result.cowid != -1)
 			{
-				ropeResult1 = true;
+				ropeHit = true;
 			}
 			else
 			{
-				ropeResult1 = false;
+				ropeHit = false;
 			}
 		}
 
@@ -513,7 +513,7 @@ public class RopeControl : MonoBehaviour {
 		canRoping = true;
 		ShowTip(ifShowTip);
 
-		if (gronudMoveSpeed == 0 || currentCowId == 6)
+		if (groundMoveSpeed == 0 || currentCowId == 6)
 		{
 			horse.SetActive(false);
 		}
@@ -700,8 +700,8 @@ public class RopeControl : MonoBehaviour {
 
 	IEnumerator DelayMoveTo()
 	{
-		float daleytime = 0.2f;
-		yield return new WaitForSeconds(daleytime);
+		float delaytime = 0.2f;
+		yield return new WaitForSeconds(delaytime);
 
 		CowControl.GetInstance().StopCow6Run();
 
@@ -715,14 +715,14 @@ public class RopeControl : MonoBehaviour {
 		}
 
 
-		Tweener tweenerCow = cow.transform.DOMove(cowTargetPos, ropeOutTime - daleytime);
+		Tweener tweenerCow = cow.transform.DOMove(cowTargetPos, ropeOutTime - delaytime);
 		tweenerCow.SetEase(Ease.Linear);
 	}
 
 	IEnumerator DelayKickRope()
 	{
-		float daleytime = 0.3f;
-		yield return new WaitForSeconds(daleytime);
+		float delaytime = 0.3f;
+		yield return new WaitForSeconds(delaytime);
 
 		CowControl.GetInstance().StopCow6Run();
 		CowControl.GetInstance().Cow6KickRope(ropePosition.x);
@@ -743,7 +743,7 @@ public class RopeControl : MonoBehaviour {
 		BgControl.GetInstance().MoveGround(0f);
 		CowControl.GetInstance().StopAll();
 
-		if (ropeResult1)
+		if (ropeHit)
 		{
 			AudioControl.GetInstance().PlayRopeCowBack();
 
@@ -798,7 +798,7 @@ public class RopeControl : MonoBehaviour {
 
 			// Break path (never for cow 6): the rope sprite swaps to broken1 and then broken2 at
 			// 0.5 s steps, the cow goes free and one rope is used up.
-			if (!ropeResult2 && currentCowId != 6)
+			if (!ropeHold && currentCowId != 6)
 			{
 				Vector2 struggleTarPos = cow.transform.position - new Vector3(0f, 0.2f, 0f);
 				Tweener struggletweener = cow.transform.DOMove(struggleTarPos, 1.5f);
@@ -940,15 +940,15 @@ public class RopeControl : MonoBehaviour {
 		}
 		else
 		{
-			BgControl.GetInstance().MoveGround(gronudMoveSpeed);
+			BgControl.GetInstance().MoveGround(groundMoveSpeed);
 		}
 	}
 	/// <summary>
 	/// 设置地面移动速度
 	/// </summary>
-	/// <param name="gronudMoveSpeed"></param>
-	public void SetGroundMoveSpeed(float gronudMoveSpeed)
+	/// <param name="groundMoveSpeed"></param>
+	public void SetGroundMoveSpeed(float groundMoveSpeed)
 	{
-		this.gronudMoveSpeed = gronudMoveSpeed;
+		this.groundMoveSpeed = groundMoveSpeed;
 	}
 }
