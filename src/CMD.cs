@@ -140,7 +140,7 @@ public class CMD : MonoBehaviour
         /// Exactly 6 ints are marshalled, matching MAX_LEVELS_COUNT; the array must hold 6 elements
         /// before marshalling out.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = MAX_LEVELS_COUNT)]
         public int[] cowAl;
     };
 
@@ -168,7 +168,7 @@ public class CMD : MonoBehaviour
         /// Four entries, one per cow, matching MAX_COWRUN_COUNT and the 0 to 3 range of
         /// CMD_C_RopeCow.id.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = MAX_COWRUN_COUNT)]
         public int[] cowType;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
         public bool[] legLifts;

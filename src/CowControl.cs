@@ -25,7 +25,7 @@ public class CowControl : MonoBehaviour
 	/// <summary>
 	/// 四头跑的牛
 	/// </summary>
-	public GameObject[] runCows = new GameObject[4];
+	public GameObject[] runCows = new GameObject[CMD.MAX_COWRUN_COUNT];
 	/// <summary>
 	/// 跑的牛，按编号0-3
 	/// </summary>
@@ -33,7 +33,7 @@ public class CowControl : MonoBehaviour
 	/// <summary>
 	/// 跑的牛的类型
 	/// </summary>
-	public int[] cowType = new int[4];
+	public int[] cowType = new int[CMD.MAX_COWRUN_COUNT];
 	/// <summary>
 	/// 牛出现的位置（跑道起点，屏幕右边外）
 	/// </summary>
@@ -93,7 +93,7 @@ public class CowControl : MonoBehaviour
 	/// <summary>
 	/// 每头牛是否正在跑道上
 	/// </summary>
-	bool[] cowOnRun = new bool[4];
+	bool[] cowOnRun = new bool[CMD.MAX_COWRUN_COUNT];
 
 	public static CowControl GetInstance()
 	{

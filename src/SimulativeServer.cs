@@ -51,7 +51,7 @@ public class SimulativeServer : MonoBehaviour
 
 		CMD.CMD_S_COW cow = new CMD.CMD_S_COW();
 		cow.legLifts = new bool[6];
-		cow.cowType = new int[4];
+		cow.cowType = new int[CMD.MAX_COWRUN_COUNT];
 		for (int i = 0; i < cow.legLifts.Length; i++)
 		{
 			cow.legLifts[i] = false;
@@ -74,7 +74,7 @@ public class SimulativeServer : MonoBehaviour
 			cow.ropeTimeOut = 20;
 			cow.offset = 0f;
 			cow.sucRate = 0f;
-			int[] cowtype = new int[4] { 1, 2, 3, 4 };
+			int[] cowtype = new int[CMD.MAX_COWRUN_COUNT] { 1, 2, 3, 4 };
 			cow.cowType = cowtype;
 
 			GameLogic.GetInstance().RunCow(cow);

@@ -48,10 +48,10 @@ public class UIControl : MonoBehaviour
     private Sequence cowListShow2Sequence;
     private Sequence cowListShowSequence;
 
-    private Image[] cowHead = new Image[6];
+    private Image[] cowHead = new Image[CMD.MAX_LEVELS_COUNT];
     private GameObject cowListPanel;
-    private GameObject[] headBoardA = new GameObject[6];
-    private GameObject[] headBoardB = new GameObject[6];
+    private GameObject[] headBoardA = new GameObject[CMD.MAX_LEVELS_COUNT];
+    private GameObject[] headBoardB = new GameObject[CMD.MAX_LEVELS_COUNT];
     public GameObject cowListArrow4;
     public GameObject cowListArrow6;
     public GameObject tipMsgGold4;
@@ -863,11 +863,11 @@ public class UIControl : MonoBehaviour
         StartEndPanelClock(30, type);
 
         //reward music
-        if (endInfo.rewardKind == 1)
+        if (endInfo.rewardKind == (int)CMD.enRewardKind.enRewardKind_4)
         {
             AudioControl.GetInstance().PlayReward4();
         }
-        else if (endInfo.rewardKind == 2)
+        else if (endInfo.rewardKind == (int)CMD.enRewardKind.enRewardKind_6)
         {
             AudioControl.GetInstance().PlayReward6();
         }
