@@ -336,7 +336,7 @@ public class ResLoadControl : MonoBehaviour
     /// <param name="filenamecontain">资源名的头字符，根据这个加载资源</param>
     /// <param name="dictionary">存储加载好的资源</param>
     /// <returns></returns>
-    public IEnumerator LoadResours1(string path, string filenamecontain, Dictionary<string, Sprite> dictionary)
+    public IEnumerator LoadResources(string path, string filenamecontain, Dictionary<string, Sprite> dictionary)
     {
         // path is joined directly to the file name, so it must end with a separator.
         string[] files = Directory.GetFiles(path); //对应exe平级关系
