@@ -1,4 +1,4 @@
-// One test per job of the game (../shared/jobs.md), through the scenes as the start program builds them.
+// One test per thing the game does, through the scenes as the start program builds them.
 using System;
 using System.IO;
 using System.Linq;
@@ -14,7 +14,7 @@ public class JobTests
     static string Tip() { return Events.tipMsg.transform.FindChild("Text").GetComponent<Text>().text; }
 
     [Fact]
-    public void Job01_LoadingBarFollowsTimeThenTheLevelLoads()
+    public void LoadingBarFollowsTimeThenTheLevelLoads()
     {
         Start(scene: "Loading");
         Step(0.475f);
@@ -27,7 +27,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_PlatformLinkInitsTheKernelWithTheSavedKeyAndReportsTheStart()
+    public void PlatformLinkInitsTheKernelWithTheSavedKeyAndReportsTheStart()
     {
         string prefs = Path.Combine(Dir, "key.prefs");
         PlayerPrefs.path = prefs;
@@ -42,7 +42,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_TexturePackSortsSpritesByPrefixAndAMissingFolderMarksTheGameIncomplete()
+    public void TexturePackSortsSpritesByPrefixAndAMissingFolderMarksTheGameIncomplete()
     {
         UIControl.userHeadDty.Clear();
         CowControl.cowShadowDty.Clear();
@@ -60,7 +60,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_StartMenuShowsAndItsCountdownEndsTheGame()
+    public void StartMenuShowsAndItsCountdownEndsTheGame()
     {
         Start();
         Do("scene free 250 600", "wait 1.3");
@@ -80,7 +80,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_HelpShowsFourStepsTapByTapThenTheMenu()
+    public void HelpShowsFourStepsTapByTapThenTheMenu()
     {
         Start();
         Do("scene free 250 600", "wait 1.3", "click btnMenuHelp", "wait 1.1");
@@ -96,7 +96,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_StartIsBlockedWithoutPacksElseReadyIsSentAndTheRoundStarts()
+    public void StartIsBlockedWithoutPacksElseReadyIsSentAndTheRoundStarts()
     {
         Start();
         Do("scene free 250 600", "wait 1.3");
@@ -121,7 +121,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_CowsRunAndTheRopeClockDisablesThrowingAtZero()
+    public void CowsRunAndTheRopeClockDisablesThrowingAtZero()
     {
         Round();
         Run();
@@ -141,7 +141,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_AThrowAtACowSendsItsIndexAndACatchPlays()
+    public void AThrowAtACowSendsItsIndexAndACatchPlays()
     {
         Round();
         Run();
@@ -162,7 +162,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_RopeTimeOutTurnsThrowingOff()
+    public void RopeTimeOutTurnsThrowingOff()
     {
         Round();
         Run();
@@ -173,7 +173,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_ChoicePanelSendsGoOnAndTheServerMovesToTheNextGround()
+    public void ChoicePanelSendsGoOnAndTheServerMovesToTheNextGround()
     {
         Round();
         Do("msg 104");
@@ -187,7 +187,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_PayToGoOnShowsTheCountAndGoldAndSendsThePay()
+    public void PayToGoOnShowsTheCountAndGoldAndSendsThePay()
     {
         Round();
         Do("user 1 0 Tom 100", "msg 107 2 300 1");
@@ -206,7 +206,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_EndShowsTheRewardAndItsClockLeadsBackToTheMenu()
+    public void EndShowsTheRewardAndItsClockLeadsBackToTheMenu()
     {
         Round();
         Do("msg 105 1000 0 1 4 4000 4000");
@@ -224,7 +224,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_ResumeRebuildsTheRoundFromTheSnapshot()
+    public void ResumeRebuildsTheRoundFromTheSnapshot()
     {
         Start();
         Do("wait 0.1", "scene play 50 3 2 250 600 3 1 0 0 0 0");
@@ -237,7 +237,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_ProfileShowsTheUserAndFollowsTheScore()
+    public void ProfileShowsTheUserAndFollowsTheScore()
     {
         Start();
         Do("user 1 2 Tom 5000", "wait 1.1");
@@ -256,7 +256,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_SettingsApplySaveAndComeBackAtTheNextStart()
+    public void SettingsApplySaveAndComeBackAtTheNextStart()
     {
         string prefs = Path.Combine(Dir, Guid.NewGuid() + ".prefs");
         Start(prefs: prefs);
@@ -282,7 +282,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_SoundButtonsMuteAndSave()
+    public void SoundButtonsMuteAndSave()
     {
         Start();
         Step(1.1f);
@@ -298,7 +298,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_MinimizeAndCloseButtons()
+    public void MinimizeAndCloseButtons()
     {
         Start();
         Do("click btnMin");
@@ -309,7 +309,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job18_ScreenshotLandsOnTheDesktop()
+    public void ScreenshotLandsOnTheDesktop()
     {
         string home = Path.Combine(Dir, "home"), old = Environment.GetEnvironmentVariable("HOME");
         Directory.CreateDirectory(Path.Combine(home, "Desktop"));
@@ -329,7 +329,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job19_ButtonTipsShowAndHide()
+    public void ButtonTipsShowAndHide()
     {
         Start();
         Do("scene free 250 600", "wait 1.3", "enter btnClose");
@@ -343,7 +343,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job20_PlatformCloseTearsTheKernelDownAfterASecondAndAHalf()
+    public void PlatformCloseTearsTheKernelDownAfterASecondAndAHalf()
     {
         Start();
         Do("close", "wait 1.4");
@@ -354,7 +354,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job21_TimerSceneCountsAndEnds()
+    public void TimerSceneCountsAndEnds()
     {
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
@@ -375,7 +375,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job22_TestModeServerAnswersReadyRunsAndThrows()
+    public void TestModeServerAnswersReadyRunsAndThrows()
     {
         Start("test");
         Step(1.1f);
@@ -395,7 +395,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job23_NameCutCountsGb2312Bytes()
+    public void NameCutCountsGb2312Bytes()
     {
         Start();
         Assert.Equal("ab...", UIControl.GetSubString("ab中", 3));
@@ -406,7 +406,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job24_TypeCheckIsTrueForTheTypeAndSubclassesOnly()
+    public void TypeCheckIsTrueForTheTypeAndSubclassesOnly()
     {
         Assert.True(typeof(Behaviour).IsSameOrSubclassOf(typeof(Behaviour)));
         Assert.True(typeof(Image).IsSameOrSubclassOf(typeof(Behaviour)));
